@@ -1,13 +1,64 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Cryptography;
+using BepInEx;
+using HarmonyLib;
 using Photon.Pun;
 
 namespace AtOEndless
 {
+    [BepInPlugin("AtOEndless", "AtOEndless", "1.0.0")]
+    public class Plugin : BaseUnityPlugin
+    {
+        private static Plugin instance;
+        private void Awake()
+        {
+            instance = this;
+            new Harmony("AtOEndless").PatchAll();
+        }
+        public static void LogInfo(string message) => instance.Logger.LogInfo(message);
+    }
+    [HarmonyPatch]
+    public class AtOEndless
+    {
+        public static HashSet<string> activeBlessings = new HashSet<string>();
+        public static AtOEndlessSaveManager saveManager;
+        [HarmonyPostfix, HarmonyPatch(typeof(NetworkManager), "Awake")]
+        public static void NetworkManagerAwake(NetworkManager __instance)
+        {
+            saveManager = __instance.gameObject.AddComponent<AtOEndlessSaveManager>();
+            saveManager.CreateView();
+        }
+        [HarmonyPostfix, HarmonyPatch(typeof(SaveManager), "SaveGame")]
+        public static void SaveGame(int slot)
+        {
+            using (CryptoStream cryptoStream = OpenSlot(slot, true))
+            {
+                saveManager.FillData(new BinaryFormatter(), cryptoStream);
+            }
+        }
+        [HarmonyPostfix, HarmonyPatch(typeof(SaveManager), "LoadGame")]
+        public static void LoadGame(int slot)
+        {
+            using (CryptoStream cryptoStream = OpenSlot(slot, false))
+            {
+                if (cryptoStream != null)
+                {
+                    saveManager.LoadData(cryptoStream);
+                }
+            }
+        }
+        public static CryptoStream OpenSlot(int slot, bool save)
+        {
+            string path = UnityEngine.Application.persistentDataPath + "/AtOEndless" + slot;
+            return save ? new CryptoStream(File.Create(path), new ToBase64Transform(), CryptoStreamMode.Write)
+                : File.Exists(path) ? new CryptoStream(File.OpenRead(path), new FromBase64Transform(), CryptoStreamMode.Read) : null;
+        }
+    }
     [Serializable]
     public class AtOEndlessSaveData
     {
